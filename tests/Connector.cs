@@ -20,6 +20,7 @@ namespace MerchServerConnector.Tests
             .GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "Exe").Value);
 
         public const string AppTitle = "Merch Server Connector";
+        const string AddressEntry = "MerchServerAddress=";
 
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "msc-" + Guid.NewGuid().ToString("N"));
         Process _process;
@@ -38,11 +39,10 @@ namespace MerchServerConnector.Tests
         {
             get
             {
-                const string name = "MerchServerAddress=";
                 if (!File.Exists(StoreFile)) return null;
-                return File.ReadAllLines(StoreFile).Where(l => l.StartsWith(name)).Select(l => l.Substring(name.Length)).SingleOrDefault();
+                return File.ReadAllLines(StoreFile).Where(l => l.StartsWith(AddressEntry)).Select(l => l.Substring(AddressEntry.Length)).SingleOrDefault();
             }
-            set { File.WriteAllText(StoreFile, "MerchServerAddress=" + value + "\n"); }
+            set { File.WriteAllText(StoreFile, AddressEntry + value + "\n"); }
         }
 
         /// <summary>Writes the Receiver's key, in Mono's registry files, with the start line and the address history.</summary>
@@ -113,10 +113,11 @@ namespace MerchServerConnector.Tests
             return domain.ExecuteAssembly(Exe, args);
         }
 
-        /// <summary>Runs xdotool with the given arguments, e.g. to wait for a window or press a key.</summary>
-        public static bool Xdotool(string args, int timeoutMs = 20000)
+        /// <summary>Runs xdotool with the given arguments, e.g. to wait for a window or press a key,
+        /// for 20 seconds at most.</summary>
+        public static bool Xdotool(string args)
         {
-            Process p = Process.Start(new ProcessStartInfo("timeout", (timeoutMs / 1000) + " xdotool " + args) { UseShellExecute = false, RedirectStandardOutput = true });
+            Process p = Process.Start(new ProcessStartInfo("timeout", "20 xdotool " + args) { UseShellExecute = false, RedirectStandardOutput = true });
             p.StandardOutput.ReadToEnd();
             p.WaitForExit();
             return p.ExitCode == 0;
