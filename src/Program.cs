@@ -50,6 +50,8 @@ namespace MerchServerConnector
 
         #endregion
 
+        static Mutex config_mutex;
+
         /// <summary>
         /// The main entry point for the application.
         /// </summary>
@@ -126,7 +128,7 @@ namespace MerchServerConnector
             bool isFirst;
             // The mutex is owned for the life of the process; a second instance sees isFirst
             // false.
-            Mutex config_mutex = new Mutex(true, @"Local\ConnectorSingleInstanceMutex", out isFirst);
+            config_mutex = new Mutex(true, @"Local\ConnectorSingleInstanceMutex", out isFirst);
 
             if (!isFirst)
             {
@@ -137,7 +139,7 @@ namespace MerchServerConnector
                     SetForegroundWindow(hWnd);
             }
 
-            // We store the Mutex in a temporary in order to avoid garbage collection.
+            // We store the Mutex in a static field in order to avoid garbage collection.
             GC.KeepAlive(config_mutex); 
 
             return (!isFirst);

@@ -24,6 +24,7 @@ namespace MerchServerConnector.Tests
 
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "msc-" + Guid.NewGuid().ToString("N"));
         Process _process;
+        string _exe = Exe;
 
         public Connector()
         {
@@ -43,6 +44,17 @@ namespace MerchServerConnector.Tests
                 return File.ReadAllLines(StoreFile).Where(l => l.StartsWith(AddressEntry)).Select(l => l.Substring(AddressEntry.Length)).SingleOrDefault();
             }
             set { File.WriteAllText(StoreFile, AddressEntry + value + "\n"); }
+        }
+
+        /// <summary>From now on runs a copy of the built program whose settings file lacks the given key.</summary>
+        public void UseCopyWithoutSetting(string key)
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Dir, "bin")).FullName;
+            foreach (string f in Directory.GetFiles(Path.GetDirectoryName(Exe))) File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
+            _exe = Path.Combine(dir, Path.GetFileName(Exe));
+            XDocument config = XDocument.Load(_exe + ".config");
+            config.Descendants("add").Single(a => (string)a.Attribute("key") == key).Remove();
+            config.Save(_exe + ".config");
         }
 
         /// <summary>Writes the Receiver's key, in Mono's registry files, with the start line and the address history.</summary>
@@ -69,7 +81,7 @@ namespace MerchServerConnector.Tests
         /// as another user when runAs names one.</summary>
         public Process Start(string[] args, string runAs = null)
         {
-            string command = "\"" + Exe + "\" " + string.Join(" ", args.Select(a => "\"" + a + "\""));
+            string command = "\"" + _exe + "\" " + string.Join(" ", args.Select(a => "\"" + a + "\""));
             var info = new ProcessStartInfo(runAs == null ? "mono" : "setpriv",
                 runAs == null ? command : "--reuid=" + runAs + " --regid=" + runAs + " --clear-groups mono " + command)
             {

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using Xunit;
 
@@ -13,6 +14,14 @@ namespace MerchServerConnector.Tests
                 c.StoredAddress = "https://stored.example/Citrix/Store/";
 
                 Assert.Contains("Merch server address:   https://stored.example/Citrix/Store/", c.Run("-console", "/read"));
+
+                // Without the setting that names the address value: the error is reported, and the program ends normally.
+                c.UseCopyWithoutSetting("MerchServerRegKeyValue");
+                Process p = c.Start(new[] { "-console", "/read" });
+                Assert.Contains("has no key MerchServerRegKeyValue", p.StandardOutput.ReadToEnd());
+                p.WaitForExit();
+                Assert.Equal(0, p.ExitCode);
+                Assert.Contains("The server address was not changed.", c.Run("-console", "/write"));
             }
         }
 
@@ -23,6 +32,9 @@ namespace MerchServerConnector.Tests
             {
                 Assert.Contains("The server address was changed.", c.Run("-console", "/write", "https://a.example/other"));
                 Assert.Equal("https://a.example/Citrix/Store/", c.StoredAddress);
+
+                c.Run("-console", "/write", "https://[::1]:8443/other");
+                Assert.Equal("https://[::1]:8443/Citrix/Store/", c.StoredAddress);
 
                 c.Run("-console", "/write/ignpath", "https://b.example/own/path");
                 Assert.Equal("https://b.example/own/path", c.StoredAddress);
@@ -79,6 +91,7 @@ namespace MerchServerConnector.Tests
                 c.StoredAddress = "https://old.example/Citrix/Store/";
 
                 Assert.Contains("The server address was not changed.", c.Run("-console", "/write/srv", "https://localhost/Citrix/Store/"));
+                Assert.Contains("The server address was not changed.", c.Run("-console", "/write/srv", "https://[::1]/Citrix/Store/"));
                 Assert.Equal("https://old.example/Citrix/Store/", c.StoredAddress);
             }
         }

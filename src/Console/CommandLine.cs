@@ -33,7 +33,7 @@ namespace MerchServerConnector.Console
         /// </summary>
         String Key {
             get {
-                if (_args != null && _args.Length > 1) return _args[1].ToUpper();
+                if (_args != null && _args.Length > 1) return _args[1].ToUpperInvariant();
                 else return null;
             }
         }
@@ -151,10 +151,9 @@ namespace MerchServerConnector.Console
                 if (NewAddress == null || NewAddress == "")
                 {
 
-                    ret = true;
-                    _addr.SetEmptyAddress();
+                    ret = _addr.SetEmptyAddress();
 
-                    if (AutoRestartReceiver)
+                    if (ret && AutoRestartReceiver)
                     {
                         ReceiverRestarter restarter = new ReceiverRestarter(new Logic.Action<string, string>(ErrorHandler));
                         if (restarter.IsReceiverRunning())

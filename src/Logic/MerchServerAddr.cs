@@ -55,8 +55,7 @@ namespace MerchServerConnector.Logic
             }
             catch (ArgumentException e)
             {
-                // On failure _config stays null, so later reads and writes through it throw
-                // NullReferenceException, which the catch lists here do not handle.
+                // On failure _config stays null, so later reads give null and writes fail.
                 _errorHandler(Resources.message_FailReadConfigFile, e.Message);
             }
         }
@@ -101,10 +100,10 @@ namespace MerchServerConnector.Logic
         /// <summary>
         /// An empty string makes ToReceiverConfig remove the stored address instead of saving one.
         /// </summary>
-        public void SetEmptyAddress()
+        public bool SetEmptyAddress()
         {
             //Without a path and HTTP/HTTPS, too lazy to make another method
-            ToReceiverConfig("");
+            return ToReceiverConfig("");
         }
 
         /// <summary>
@@ -130,8 +129,8 @@ namespace MerchServerConnector.Logic
             bool ok = false;
             // The comparison ignores case and one trailing slash, so "/Citrix/Store/" equals
             // "/citrix/store".
-            string actualPathNQuery   = _addrValidator.QueryAndPath.ToUpper();
-            string defaultPathNQuery  = ReceiverConfigFactory.DefaultPathAndQuery.ToUpper();
+            string actualPathNQuery   = _addrValidator.QueryAndPath.ToUpperInvariant();
+            string defaultPathNQuery  = ReceiverConfigFactory.DefaultPathAndQuery.ToUpperInvariant();
 
             if( (actualPathNQuery.Length >0) && (actualPathNQuery[actualPathNQuery.Length-1] == '/') ) 
                 actualPathNQuery = actualPathNQuery.Remove(actualPathNQuery.Length-1);
@@ -203,7 +202,7 @@ namespace MerchServerConnector.Logic
 
             try
             {
-                currAddr = _config.GetAddress();
+                if (_config != null) currAddr = _config.GetAddress();
             }
             catch (ArgumentException e)
             {
@@ -231,6 +230,8 @@ namespace MerchServerConnector.Logic
         private bool ToReceiverConfig(string newAddr)
         {
             bool success = false;
+
+            if (_config == null) return success;
 
             try
             {

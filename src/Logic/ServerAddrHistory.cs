@@ -130,7 +130,7 @@ namespace MerchServerConnector.Logic
 
             if (histKey == null)
             {
-                Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Citrix\Receiver");
+                Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Citrix\Receiver").Close();
                 histKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Citrix\Receiver", true);
             }
 

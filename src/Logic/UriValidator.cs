@@ -154,7 +154,7 @@ namespace MerchServerConnector.Logic
 
         public string ServerAddress {
             get {
-                return "https://" + _currUri.DnsSafeHost;
+                return "https://" + _currUri.Authority;
             }
         }
 

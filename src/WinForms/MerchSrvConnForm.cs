@@ -133,8 +133,7 @@ namespace MerchServerConnector.WinForms
             // goes through SetAddress.
             if (_tbxMerchSrvAddr.Text == "")
             {
-                _addr.SetEmptyAddress();
-                ret = AddressChanged.yes;
+                if (_addr.SetEmptyAddress()) ret = AddressChanged.yes;
             }
             else
             {
