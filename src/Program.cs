@@ -33,7 +33,7 @@ namespace MerchServerConnector
         [DllImport("kernel32", SetLastError = true)]
         static extern bool AttachConsole(int dwProcessId);
         #endregion
-        #region WinWodow_dll_import
+        #region WinWindow_dll_import
 
         [DllImport("user32.dll")]
         static extern IntPtr GetForegroundWindow();
@@ -50,7 +50,7 @@ namespace MerchServerConnector
 
         #endregion
 
-        static Mutex config_mutex;
+        static Mutex _singleInstanceMutex;
 
         /// <summary>
         /// The main entry point for the application.
@@ -128,7 +128,7 @@ namespace MerchServerConnector
             bool isFirst;
             // The mutex is owned for the life of the process; a second instance sees isFirst
             // false.
-            config_mutex = new Mutex(true, @"Local\ConnectorSingleInstanceMutex", out isFirst);
+            _singleInstanceMutex = new Mutex(true, @"Local\ConnectorSingleInstanceMutex", out isFirst);
 
             if (!isFirst)
             {
@@ -140,7 +140,7 @@ namespace MerchServerConnector
             }
 
             // We store the Mutex in a static field in order to avoid garbage collection.
-            GC.KeepAlive(config_mutex); 
+            GC.KeepAlive(_singleInstanceMutex); 
 
             return (!isFirst);
         }
