@@ -239,8 +239,7 @@ namespace MerchServerConnector.Console
 
             System.Console.WriteLine(Properties.Resources.message_Usage);
 
-            string partOne = "               MerchServerConnector.exe [-console] [/read] | [/write|/srv|/ignpath|/https|/restart " + Properties.Resources.message_NewAddress + "] | [/?] ]" ;
-            System.Console.WriteLine(partOne);
+            System.Console.WriteLine("               MerchServerConnector.exe [-console] [/read] | [/write|/srv|/ignpath|/https|/restart " + Properties.Resources.message_NewAddress + "] | [/?] ]");
 
             System.Console.WriteLine(Properties.Resources.message_Options);
             System.Console.WriteLine("-console       " + Properties.Resources.message_StartInConsole);

@@ -93,8 +93,7 @@ namespace MerchServerConnector.Logic
         {
             get 
             {
-                string config = Path.Combine(Path2Receiver, "Receiver.cfg");
-                return config;
+                return Path.Combine(Path2Receiver, "Receiver.cfg");
             }
         }
 
@@ -105,8 +104,7 @@ namespace MerchServerConnector.Logic
         {
             get 
             {
-               string exe = Path.Combine(Path2Receiver, "Receiver.exe");
-               return exe;
+               return Path.Combine(Path2Receiver, "Receiver.exe");
             }
         }
 
@@ -169,7 +167,7 @@ namespace MerchServerConnector.Logic
         {
             // A key present with an empty value returns ""; only an absent key throws.
             if (_config.AppSettings.Settings[keyName] != null)
-                return _config.AppSettings.Settings[keyName].Value.ToString();
+                return _config.AppSettings.Settings[keyName].Value;
 
             throw new ArgumentException(
                 Resources.error_NoConfigKey1 + " " + keyName + " " + Resources.error_NoConfigKey2,

@@ -81,11 +81,11 @@ namespace MerchServerConnector.Logic
         {
             // The restart runs on a separate thread because waiting for the updater to exit can
             // block for 5 seconds plus 200 ms.
-            Thread _thread = new Thread(new ThreadStart(() =>
+            Thread thread = new Thread(new ThreadStart(() =>
                    {
                        RunRestart();
                    }));
-            _thread.Start();
+            thread.Start();
         }
 
         #endregion
