@@ -50,6 +50,7 @@ namespace MerchServerConnector
 
         #endregion
 
+        // We store the Mutex in a static field in order to avoid garbage collection.
         static Mutex _singleInstanceMutex;
 
         /// <summary>
@@ -138,9 +139,6 @@ namespace MerchServerConnector
                 if (hWnd != 0)
                     SetForegroundWindow(hWnd);
             }
-
-            // We store the Mutex in a static field in order to avoid garbage collection.
-            GC.KeepAlive(_singleInstanceMutex); 
 
             return (!isFirst);
         }
